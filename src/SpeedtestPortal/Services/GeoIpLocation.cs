@@ -1,0 +1,22 @@
+namespace SpeedtestPortal.Services;
+
+/// <summary>Normalized visitor location and IP ownership information.</summary>
+public sealed record GeoIpLocation(
+    string? Isp = null,
+    string? Asn = null,
+    string? City = null,
+    string? Country = null,
+    double? Latitude = null,
+    double? Longitude = null,
+    string? NetworkOwner = null)
+{
+    /// <summary>Copies missing values from the next GeoLite edition.</summary>
+    public GeoIpLocation Fill(GeoIpLocation next) =>
+        new(Isp ?? next.Isp,
+            Asn ?? next.Asn,
+            City ?? next.City,
+            Country ?? next.Country,
+            Latitude ?? next.Latitude,
+            Longitude ?? next.Longitude,
+            NetworkOwner ?? next.NetworkOwner);
+}
