@@ -20,7 +20,7 @@ public class HomeController : Controller
     [HttpGet("embed")]
     public IActionResult Embed(string? theme, int? host)
     {
-        ViewData["IsEmbed"] = true;
+        ViewData["Embed"] = true;
         // Any theme other than "light", including none, becomes "dark".
         ViewData["EmbedTheme"] = theme == "light" ? "light" : "dark";
         // Only positive host ids are kept. Zero, negative or missing values become null.
