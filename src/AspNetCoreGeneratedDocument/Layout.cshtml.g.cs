@@ -113,10 +113,7 @@ namespace AspNetCoreGeneratedDocument
             }
             internal async global::System.Threading.Tasks.Task WriteCloseButtonAsync()
             {
-                Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.Begin("button", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad785117850", SectionWriter16 ??= async() => {
-                    Page.WriteLiteral("×");
-                }
-                );
+                Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.Begin("button", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad785117850", SectionWriter16 ??= new global::System.Func<global::System.Threading.Tasks.Task>(WriteDismissButton));
                 Page.__SpeedtestPortal_TagHelpers_LocaleTagHelper = Page.CreateTagHelper<global::SpeedtestPortal.TagHelpers.LocaleTagHelper>();
                 Page.__tagHelperExecutionContext.Add(Page.__SpeedtestPortal_TagHelpers_LocaleTagHelper);
                 Page.__tagHelperExecutionContext.AddHtmlAttribute(__tagHelperAttribute_66);
