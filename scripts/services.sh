@@ -24,10 +24,11 @@ wait_port 5432
 su postgres -c "psql -q -c \"ALTER USER postgres PASSWORD 'postgres'\""
 
 for stub in SqlServer SpeedtestNode GeoIpProviders; do
+    pkill -x "$stub" && sleep 1 || true
     dotnet build "$root/stubs/$stub" -v q -nologo >/dev/null
 done
 # The SQL Server stand-in resets its database when it starts.
-nohup dotnet run --no-build --project "$root/stubs/SqlServer" -- 14330 >"$root/.run/sqlserver.log" 2>&1 &
+nohup dotnet run --no-build --project "$root/stubs/SqlServer" -- --port 14330 >"$root/.run/sqlserver.log" 2>&1 &
 nohup dotnet run --no-build --project "$root/stubs/SpeedtestNode" -- --urls https://127.0.0.1:9443 >"$root/.run/node.log" 2>&1 &
 nohup dotnet run --no-build --project "$root/stubs/GeoIpProviders" -- --urls http://127.0.0.1:5081 >"$root/.run/geoip.log" 2>&1 &
 wait_port 14330

@@ -3,6 +3,9 @@
 
 namespace AspNetCoreGeneratedDocument
 {
+    using global::System.Runtime.CompilerServices;
+    using global::System.Threading.Tasks;
+
     internal sealed partial class Views_Shared__Layout
     {
         private sealed partial class LayoutAsyncHost
@@ -11,20 +14,20 @@ namespace AspNetCoreGeneratedDocument
             /// The machine of a Start* method that awaits one writer: resumes at State 0 after an
             /// incomplete await, ends at -2 with the builder's result or exception.
             /// </summary>
-            private abstract class SingleAwaitStateMachine : global::System.Runtime.CompilerServices.IAsyncStateMachine
+            private abstract class SingleAwaitStateMachine : IAsyncStateMachine
             {
-                public global::System.Runtime.CompilerServices.AsyncTaskMethodBuilder Builder;
+                public AsyncTaskMethodBuilder Builder;
                 public LayoutAsyncHost Owner;
                 public int State;
-                private global::System.Runtime.CompilerServices.TaskAwaiter awaiter;
+                private TaskAwaiter awaiter;
 
-                protected abstract global::System.Threading.Tasks.Task Await();
+                protected abstract Task Await();
 
                 public void MoveNext()
                 {
                     try
                     {
-                        global::System.Runtime.CompilerServices.TaskAwaiter current;
+                        TaskAwaiter current;
                         if (State != 0)
                         {
                             current = Await().GetAwaiter();
@@ -45,7 +48,7 @@ namespace AspNetCoreGeneratedDocument
                         }
                         current.GetResult();
                     }
-                    catch (global::System.Exception exception)
+                    catch (System.Exception exception)
                     {
                         State = -2;
                         Builder.SetException(exception);
@@ -55,156 +58,74 @@ namespace AspNetCoreGeneratedDocument
                     Builder.SetResult();
                 }
 
-                public void SetStateMachine(global::System.Runtime.CompilerServices.IAsyncStateMachine stateMachine)
+                public void SetStateMachine(IAsyncStateMachine stateMachine)
                 {
                 }
             }
 
             private sealed class ExecuteAsyncStateMachine : SingleAwaitStateMachine
             {
-                protected override global::System.Threading.Tasks.Task Await() => Owner.WriteSpeedTestLabel();
+                protected override Task Await() => Owner.WriteSpeedTestLabel();
             }
 
             private sealed class LayoutRenderStateMachine : SingleAwaitStateMachine
             {
-                protected override global::System.Threading.Tasks.Task Await() => Owner.WriteLayoutBody();
+                protected override Task Await() => Owner.WriteLayoutBody();
             }
 
             private sealed class NavigationLinksWriter : SingleAwaitStateMachine
             {
-                protected override global::System.Threading.Tasks.Task Await() => Owner.WriteNavigationLinksAsync();
+                protected override Task Await() => Owner.WriteNavigationLinksAsync();
             }
 
             private sealed class PartialWriter : SingleAwaitStateMachine
             {
-                protected override global::System.Threading.Tasks.Task Await() => Owner.WritePartialAsync();
+                protected override Task Await() => Owner.WritePartialAsync();
             }
 
             private sealed class CloseButtonWriter : SingleAwaitStateMachine
             {
-                protected override global::System.Threading.Tasks.Task Await() => Owner.WriteCloseButtonAsync();
+                protected override Task Await() => Owner.WriteCloseButtonAsync();
             }
 
             /// <summary>
-            /// The content of a navigation link: its icon and its localized label span. State 0
-            /// resumes after the tag-helper run, state 1 after the span's own content.
+            /// The content of a navigation link: its icon and its localized label span, whose own
+            /// content is the label's writer.
             /// </summary>
-            private abstract class NavigationItemStateMachine : global::System.Runtime.CompilerServices.IAsyncStateMachine
+            private async Task WriteNavigationItemAsync(string icon, string uniqueId, global::Microsoft.AspNetCore.Razor.TagHelpers.TagHelperAttribute label, global::System.Func<Task> content)
             {
-                public global::System.Runtime.CompilerServices.AsyncTaskMethodBuilder Builder;
-                public LayoutAsyncHost Owner;
-                public int State;
-                private global::System.Runtime.CompilerServices.TaskAwaiter awaiter;
-
-                protected abstract string Icon { get; }
-                protected abstract string UniqueId { get; }
-                protected abstract global::Microsoft.AspNetCore.Razor.TagHelpers.TagHelperAttribute Label { get; }
-                protected abstract global::System.Func<global::System.Threading.Tasks.Task> LabelContent();
-
-                public void MoveNext()
+                Page.WriteLiteral("\n                    <svg class=\"ui-icon\" aria-hidden=\"true\"><use href=\"#ui-" + icon + "\"/></svg>\n                    ");
+                Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.Begin("span", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, uniqueId, content);
+                Page.__SpeedtestPortal_TagHelpers_LocaleTagHelper = Page.CreateTagHelper<global::SpeedtestPortal.TagHelpers.LocaleTagHelper>();
+                Page.__tagHelperExecutionContext.Add(Page.__SpeedtestPortal_TagHelpers_LocaleTagHelper);
+                Page.__tagHelperExecutionContext.AddHtmlAttribute(label);
+                await Page.__tagHelperRunner.RunAsync(Page.__tagHelperExecutionContext);
+                if (!Page.__tagHelperExecutionContext.Output.IsContentModified)
                 {
-                    var page = Owner.Page;
-                    try
-                    {
-                        global::System.Runtime.CompilerServices.TaskAwaiter current;
-                        if (State != 1)
-                        {
-                            if (State != 0)
-                            {
-                                page.WriteLiteral("\n                    <svg class=\"ui-icon\" aria-hidden=\"true\"><use href=\"#ui-" + Icon + "\"/></svg>\n                    ");
-                                page.__tagHelperExecutionContext = page.__tagHelperScopeManager.Begin("span", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, UniqueId, LabelContent());
-                                page.__SpeedtestPortal_TagHelpers_LocaleTagHelper = page.CreateTagHelper<global::SpeedtestPortal.TagHelpers.LocaleTagHelper>();
-                                page.__tagHelperExecutionContext.Add(page.__SpeedtestPortal_TagHelpers_LocaleTagHelper);
-                                page.__tagHelperExecutionContext.AddHtmlAttribute(Label);
-                                current = page.__tagHelperRunner.RunAsync(page.__tagHelperExecutionContext).GetAwaiter();
-                                if (!current.IsCompleted)
-                                {
-                                    Suspend(0, ref current);
-                                    return;
-                                }
-                            }
-                            else
-                            {
-                                current = Resume();
-                            }
-                            current.GetResult();
-                            if (!page.__tagHelperExecutionContext.Output.IsContentModified)
-                            {
-                                current = page.__tagHelperExecutionContext.SetOutputContentAsync().GetAwaiter();
-                                if (!current.IsCompleted)
-                                {
-                                    Suspend(1, ref current);
-                                    return;
-                                }
-                                current.GetResult();
-                            }
-                        }
-                        else
-                        {
-                            Resume().GetResult();
-                        }
-                        page.Write(page.__tagHelperExecutionContext.Output);
-                        page.__tagHelperExecutionContext = page.__tagHelperScopeManager.End();
-                        page.WriteLiteral("\n                ");
-                    }
-                    catch (global::System.Exception exception)
-                    {
-                        State = -2;
-                        Builder.SetException(exception);
-                        return;
-                    }
-                    State = -2;
-                    Builder.SetResult();
+                    await Page.__tagHelperExecutionContext.SetOutputContentAsync();
                 }
-
-                private void Suspend(int state, ref global::System.Runtime.CompilerServices.TaskAwaiter current)
-                {
-                    State = state;
-                    awaiter = current;
-                    var self = this;
-                    Builder.AwaitUnsafeOnCompleted(ref current, ref self);
-                }
-
-                private global::System.Runtime.CompilerServices.TaskAwaiter Resume()
-                {
-                    var current = awaiter;
-                    awaiter = default;
-                    State = -1;
-                    return current;
-                }
-
-                public void SetStateMachine(global::System.Runtime.CompilerServices.IAsyncStateMachine stateMachine)
-                {
-                }
+                Page.Write(Page.__tagHelperExecutionContext.Output);
+                Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.End();
+                Page.WriteLiteral("\n                ");
             }
 
-            private sealed class SectionNStateMachine : NavigationItemStateMachine
+            private sealed class SectionNStateMachine : SingleAwaitStateMachine
             {
-                protected override string Icon => "speed";
-                protected override string UniqueId => "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78584529";
-                protected override global::Microsoft.AspNetCore.Razor.TagHelpers.TagHelperAttribute Label => __tagHelperAttribute_25;
-                protected override global::System.Func<global::System.Threading.Tasks.Task> LabelContent() =>
-                    Owner.SectionWriter1 ??= new global::System.Func<global::System.Threading.Tasks.Task>(Owner.StartWriteSpeedTestLabel);
+                protected override Task Await() => Owner.WriteNavigationItemAsync("speed", "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78584529", __tagHelperAttribute_25,
+                    Owner.SectionWriter1 ??= new global::System.Func<Task>(Owner.StartWriteSpeedTestLabel));
             }
 
-            private sealed class HistoryIconItem : NavigationItemStateMachine
+            private sealed class HistoryIconItem : SingleAwaitStateMachine
             {
-                protected override string Icon => "history";
-                protected override string UniqueId => "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78588021";
-                protected override global::Microsoft.AspNetCore.Razor.TagHelpers.TagHelperAttribute Label => __tagHelperAttribute_29;
-                protected override global::System.Func<global::System.Threading.Tasks.Task> LabelContent() =>
-                    Owner.SectionWriter3 ??= new global::System.Func<global::System.Threading.Tasks.Task>(Owner.WriteHistoryLabel);
+                protected override Task Await() => Owner.WriteNavigationItemAsync("history", "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78588021", __tagHelperAttribute_29,
+                    Owner.SectionWriter3 ??= new global::System.Func<Task>(Owner.WriteHistoryLabel));
             }
 
-            private sealed class ChartIconItem : NavigationItemStateMachine
+            private sealed class ChartIconItem : SingleAwaitStateMachine
             {
-                protected override string Icon => "chart";
-                protected override string UniqueId => "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78591516";
-                protected override global::Microsoft.AspNetCore.Razor.TagHelpers.TagHelperAttribute Label => __tagHelperAttribute_32;
-                protected override global::System.Func<global::System.Threading.Tasks.Task> LabelContent() =>
-                    Owner.SectionWriter5 ??= new global::System.Func<global::System.Threading.Tasks.Task>(Owner.WriteStatisticsLabel);
+                protected override Task Await() => Owner.WriteNavigationItemAsync("chart", "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78591516", __tagHelperAttribute_32,
+                    Owner.SectionWriter5 ??= new global::System.Func<Task>(Owner.WriteStatisticsLabel));
             }
         }
     }
 }
-#pragma warning restore 1591

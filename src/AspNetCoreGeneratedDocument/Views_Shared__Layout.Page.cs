@@ -14,97 +14,99 @@ namespace AspNetCoreGeneratedDocument
     using global::Microsoft.AspNetCore.Mvc.ViewFeatures;
     using global::Microsoft.AspNetCore.Html;
     using global::Microsoft.AspNetCore.Razor.TagHelpers;
+    using global::Microsoft.AspNetCore.Razor.Runtime.TagHelpers;
+    using global::Microsoft.AspNetCore.Mvc.Razor.Internal;
     #nullable disable
 
     [global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemMetadataAttribute("Identifier", "/Views/Shared/_Layout.cshtml")]
     [global::System.Runtime.CompilerServices.CreateNewOnMetadataUpdateAttribute]
     internal sealed partial class Views_Shared__Layout : global::Microsoft.AspNetCore.Mvc.Razor.RazorPage<dynamic>
     {
-        private static readonly TagHelperAttribute __tagHelperAttribute_0 = new TagHelperAttribute("name", "_Face", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_1 = new TagHelperAttribute("src", "~/assets/ts/printing.js", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_2 = new TagHelperAttribute("rel", new HtmlString("manifest"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_3 = new TagHelperAttribute("href", "~/assets/favicon/site.webmanifest", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_4 = new TagHelperAttribute("rel", new HtmlString("shortcut icon"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_5 = new TagHelperAttribute("href", "~/assets/favicon/favicon.ico", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_6 = new TagHelperAttribute("rel", new HtmlString("icon"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_7 = new TagHelperAttribute("href", "~/assets/favicon/favicon-16x16.png", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_8 = new TagHelperAttribute("sizes", new HtmlString("16x16"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_9 = new TagHelperAttribute("href", "~/assets/favicon/favicon-32x32.png", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_10 = new TagHelperAttribute("sizes", new HtmlString("32x32"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_11 = new TagHelperAttribute("rel", new HtmlString("apple-touch-icon"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_12 = new TagHelperAttribute("href", "~/apple-touch-icon.png", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_13 = new TagHelperAttribute("src", "~/assets/js/i18next/i18next.min.js", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_14 = new TagHelperAttribute("src", "~/assets/js/i18next/i18nextUtil.js", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_15 = new TagHelperAttribute("src", "~/assets/ts/localization.js", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_16 = new TagHelperAttribute("src", "~/assets/vendor/jquery/jquery.min.js", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_17 = new TagHelperAttribute("src", "~/assets/ts/speedtest.js", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_18 = new TagHelperAttribute("src", "~/assets/ts/app.js", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_19 = new TagHelperAttribute("src", "~/assets/ts/ascii-art.js", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_20 = new TagHelperAttribute("src", "~/assets/ts/embed.js", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_21 = new TagHelperAttribute("src", "~/assets/ts/share.js", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_22 = new TagHelperAttribute("src", "~/assets/ts/history.js", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_23 = new TagHelperAttribute("name", "_Icons", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_24 = new TagHelperAttribute("name", "_BrandMark", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_25 = new TagHelperAttribute("data-i18n", new HtmlString("nav.test"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_26 = new TagHelperAttribute("asp-controller", "Home", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_27 = new TagHelperAttribute("asp-action", "Index", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_28 = new TagHelperAttribute("class", new HtmlString("nav-link nav-test"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_29 = new TagHelperAttribute("data-i18n", new HtmlString("nav.history"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_30 = new TagHelperAttribute("asp-action", "History", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_31 = new TagHelperAttribute("class", new HtmlString("nav-link nav-history"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_32 = new TagHelperAttribute("data-i18n", new HtmlString("nav.statistics"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_33 = new TagHelperAttribute("asp-action", "Analytics", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_34 = new TagHelperAttribute("class", new HtmlString("nav-link nav-analytics"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_35 = new TagHelperAttribute("data-i18n", new HtmlString("nav.becomeHost"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_36 = new TagHelperAttribute("data-i18n", new HtmlString("nav.embed"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_37 = new TagHelperAttribute("class", new HtmlString("site-nav"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_38 = new TagHelperAttribute("data-i18n-aria", new HtmlString("nav.label"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_39 = new TagHelperAttribute("id", new HtmlString("site-nav"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_40 = new TagHelperAttribute("name", "_LanguageOptions", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_41 = new TagHelperAttribute("id", new HtmlString("language-select"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_42 = new TagHelperAttribute("name", new HtmlString("lang"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_43 = new TagHelperAttribute("data-i18n-aria", new HtmlString("language.label"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_44 = new TagHelperAttribute("id", new HtmlString("theme-toggle"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_45 = new TagHelperAttribute("type", new HtmlString("button"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_46 = new TagHelperAttribute("class", new HtmlString("icon-button"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_47 = new TagHelperAttribute("data-i18n-aria", new HtmlString("theme.toggle"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_48 = new TagHelperAttribute("aria-pressed", new HtmlString("false"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_49 = new TagHelperAttribute("name", "_BackToTest", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_50 = new TagHelperAttribute("target", new HtmlString("_blank"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_51 = new TagHelperAttribute("rel", new HtmlString("noopener"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_52 = new TagHelperAttribute("data-i18n", new HtmlString("footer.poweredBy"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_53 = new TagHelperAttribute("name", "_Footer", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_54 = new TagHelperAttribute("name", "_HostDialog", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_55 = new TagHelperAttribute("name", "_EmbedDialog", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_56 = new TagHelperAttribute("src", "~/assets/images/install-icon.png", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_57 = new TagHelperAttribute("alt", new HtmlString(""), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_58 = new TagHelperAttribute("width", new HtmlString("24"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_59 = new TagHelperAttribute("height", new HtmlString("24"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_60 = new TagHelperAttribute("data-i18n", new HtmlString("install.title"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_61 = new TagHelperAttribute("id", new HtmlString("install-close"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_62 = new TagHelperAttribute("class", new HtmlString("install-close"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_63 = new TagHelperAttribute("data-i18n-aria", new HtmlString("common.close"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_64 = new TagHelperAttribute("data-install-dismiss", new HtmlString("true"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_65 = new TagHelperAttribute("id", new HtmlString("install-ios-title"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_66 = new TagHelperAttribute("type", new HtmlString("submit"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_67 = new TagHelperAttribute("method", "dialog", HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_68 = new TagHelperAttribute("data-i18n", new HtmlString("install.share"), HtmlAttributeValueStyle.DoubleQuotes);
-        private static readonly TagHelperAttribute __tagHelperAttribute_69 = new TagHelperAttribute("data-i18n", new HtmlString("install.addToHome"), HtmlAttributeValueStyle.DoubleQuotes);
+        private static readonly TagHelperAttribute __tagHelperAttribute_0 = new TagHelperAttribute("name", "_Face");
+        private static readonly TagHelperAttribute __tagHelperAttribute_1 = new TagHelperAttribute("src", "~/assets/ts/printing.js");
+        private static readonly TagHelperAttribute __tagHelperAttribute_2 = new TagHelperAttribute("rel", new HtmlString("manifest"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_3 = new TagHelperAttribute("href", "~/assets/favicon/site.webmanifest");
+        private static readonly TagHelperAttribute __tagHelperAttribute_4 = new TagHelperAttribute("rel", new HtmlString("shortcut icon"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_5 = new TagHelperAttribute("href", "~/assets/favicon/favicon.ico");
+        private static readonly TagHelperAttribute __tagHelperAttribute_6 = new TagHelperAttribute("rel", new HtmlString("icon"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_7 = new TagHelperAttribute("href", "~/assets/favicon/favicon-16x16.png");
+        private static readonly TagHelperAttribute __tagHelperAttribute_8 = new TagHelperAttribute("sizes", new HtmlString("16x16"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_9 = new TagHelperAttribute("href", "~/assets/favicon/favicon-32x32.png");
+        private static readonly TagHelperAttribute __tagHelperAttribute_10 = new TagHelperAttribute("sizes", new HtmlString("32x32"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_11 = new TagHelperAttribute("rel", new HtmlString("apple-touch-icon"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_12 = new TagHelperAttribute("href", "~/apple-touch-icon.png");
+        private static readonly TagHelperAttribute __tagHelperAttribute_13 = new TagHelperAttribute("src", "~/assets/js/i18next/i18next.min.js");
+        private static readonly TagHelperAttribute __tagHelperAttribute_14 = new TagHelperAttribute("src", "~/assets/js/i18next/i18nextUtil.js");
+        private static readonly TagHelperAttribute __tagHelperAttribute_15 = new TagHelperAttribute("src", "~/assets/ts/localization.js");
+        private static readonly TagHelperAttribute __tagHelperAttribute_16 = new TagHelperAttribute("src", "~/assets/vendor/jquery/jquery.min.js");
+        private static readonly TagHelperAttribute __tagHelperAttribute_17 = new TagHelperAttribute("src", "~/assets/ts/speedtest.js");
+        private static readonly TagHelperAttribute __tagHelperAttribute_18 = new TagHelperAttribute("src", "~/assets/ts/app.js");
+        private static readonly TagHelperAttribute __tagHelperAttribute_19 = new TagHelperAttribute("src", "~/assets/ts/ascii-art.js");
+        private static readonly TagHelperAttribute __tagHelperAttribute_20 = new TagHelperAttribute("src", "~/assets/ts/embed.js");
+        private static readonly TagHelperAttribute __tagHelperAttribute_21 = new TagHelperAttribute("src", "~/assets/ts/share.js");
+        private static readonly TagHelperAttribute __tagHelperAttribute_22 = new TagHelperAttribute("src", "~/assets/ts/history.js");
+        private static readonly TagHelperAttribute __tagHelperAttribute_23 = new TagHelperAttribute("name", "_Icons");
+        private static readonly TagHelperAttribute __tagHelperAttribute_24 = new TagHelperAttribute("name", "_BrandMark");
+        private static readonly TagHelperAttribute __tagHelperAttribute_25 = new TagHelperAttribute("data-i18n", new HtmlString("nav.test"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_26 = new TagHelperAttribute("asp-controller", "Home");
+        private static readonly TagHelperAttribute __tagHelperAttribute_27 = new TagHelperAttribute("asp-action", "Index");
+        private static readonly TagHelperAttribute __tagHelperAttribute_28 = new TagHelperAttribute("class", new HtmlString("nav-link nav-test"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_29 = new TagHelperAttribute("data-i18n", new HtmlString("nav.history"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_30 = new TagHelperAttribute("asp-action", "History");
+        private static readonly TagHelperAttribute __tagHelperAttribute_31 = new TagHelperAttribute("class", new HtmlString("nav-link nav-history"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_32 = new TagHelperAttribute("data-i18n", new HtmlString("nav.statistics"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_33 = new TagHelperAttribute("asp-action", "Analytics");
+        private static readonly TagHelperAttribute __tagHelperAttribute_34 = new TagHelperAttribute("class", new HtmlString("nav-link nav-analytics"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_35 = new TagHelperAttribute("data-i18n", new HtmlString("nav.becomeHost"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_36 = new TagHelperAttribute("data-i18n", new HtmlString("nav.embed"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_37 = new TagHelperAttribute("class", new HtmlString("site-nav"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_38 = new TagHelperAttribute("data-i18n-aria", new HtmlString("nav.label"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_39 = new TagHelperAttribute("id", new HtmlString("site-nav"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_40 = new TagHelperAttribute("name", "_LanguageOptions");
+        private static readonly TagHelperAttribute __tagHelperAttribute_41 = new TagHelperAttribute("id", new HtmlString("language-select"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_42 = new TagHelperAttribute("name", new HtmlString("lang"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_43 = new TagHelperAttribute("data-i18n-aria", new HtmlString("language.label"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_44 = new TagHelperAttribute("id", new HtmlString("theme-toggle"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_45 = new TagHelperAttribute("type", new HtmlString("button"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_46 = new TagHelperAttribute("class", new HtmlString("icon-button"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_47 = new TagHelperAttribute("data-i18n-aria", new HtmlString("theme.toggle"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_48 = new TagHelperAttribute("aria-pressed", new HtmlString("false"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_49 = new TagHelperAttribute("name", "_BackToTest");
+        private static readonly TagHelperAttribute __tagHelperAttribute_50 = new TagHelperAttribute("target", new HtmlString("_blank"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_51 = new TagHelperAttribute("rel", new HtmlString("noopener"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_52 = new TagHelperAttribute("data-i18n", new HtmlString("footer.poweredBy"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_53 = new TagHelperAttribute("name", "_Footer");
+        private static readonly TagHelperAttribute __tagHelperAttribute_54 = new TagHelperAttribute("name", "_HostDialog");
+        private static readonly TagHelperAttribute __tagHelperAttribute_55 = new TagHelperAttribute("name", "_EmbedDialog");
+        private static readonly TagHelperAttribute __tagHelperAttribute_56 = new TagHelperAttribute("src", "~/assets/images/install-icon.png");
+        private static readonly TagHelperAttribute __tagHelperAttribute_57 = new TagHelperAttribute("alt", new HtmlString(""));
+        private static readonly TagHelperAttribute __tagHelperAttribute_58 = new TagHelperAttribute("width", new HtmlString("24"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_59 = new TagHelperAttribute("height", new HtmlString("24"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_60 = new TagHelperAttribute("data-i18n", new HtmlString("install.title"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_61 = new TagHelperAttribute("id", new HtmlString("install-close"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_62 = new TagHelperAttribute("class", new HtmlString("install-close"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_63 = new TagHelperAttribute("data-i18n-aria", new HtmlString("common.close"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_64 = new TagHelperAttribute("data-install-dismiss", new HtmlString("true"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_65 = new TagHelperAttribute("id", new HtmlString("install-ios-title"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_66 = new TagHelperAttribute("type", new HtmlString("submit"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_67 = new TagHelperAttribute("method", "dialog");
+        private static readonly TagHelperAttribute __tagHelperAttribute_68 = new TagHelperAttribute("data-i18n", new HtmlString("install.share"));
+        private static readonly TagHelperAttribute __tagHelperAttribute_69 = new TagHelperAttribute("data-i18n", new HtmlString("install.addToHome"));
         #pragma warning disable 0649
-        private global::Microsoft.AspNetCore.Razor.Runtime.TagHelpers.TagHelperExecutionContext __tagHelperExecutionContext;
+        private TagHelperExecutionContext __tagHelperExecutionContext;
         #pragma warning restore 0649
-        private global::Microsoft.AspNetCore.Razor.Runtime.TagHelpers.TagHelperRunner __tagHelperRunner = new global::Microsoft.AspNetCore.Razor.Runtime.TagHelpers.TagHelperRunner();
+        private TagHelperRunner __tagHelperRunner = new TagHelperRunner();
         #pragma warning disable 0169
         private string __tagHelperStringValueBuffer;
         #pragma warning restore 0169
-        private global::Microsoft.AspNetCore.Razor.Runtime.TagHelpers.TagHelperScopeManager __backed__tagHelperScopeManager = null;
-        private global::Microsoft.AspNetCore.Razor.Runtime.TagHelpers.TagHelperScopeManager __tagHelperScopeManager
+        private TagHelperScopeManager __backed__tagHelperScopeManager = null;
+        private TagHelperScopeManager __tagHelperScopeManager
         {
             get
             {
                 if (__backed__tagHelperScopeManager == null)
                 {
-                    __backed__tagHelperScopeManager = new global::Microsoft.AspNetCore.Razor.Runtime.TagHelpers.TagHelperScopeManager(StartTagHelperWritingScope, EndTagHelperWritingScope);
+                    __backed__tagHelperScopeManager = new TagHelperScopeManager(StartTagHelperWritingScope, EndTagHelperWritingScope);
                 }
                 return __backed__tagHelperScopeManager;
             }
@@ -122,7 +124,7 @@ namespace AspNetCoreGeneratedDocument
         private global::Microsoft.AspNetCore.Mvc.TagHelpers.FormTagHelper __Microsoft_AspNetCore_Mvc_TagHelpers_FormTagHelper;
         private global::Microsoft.AspNetCore.Mvc.TagHelpers.RenderAtEndOfFormTagHelper __Microsoft_AspNetCore_Mvc_TagHelpers_RenderAtEndOfFormTagHelper;
         #pragma warning disable 1998
-        public async override global::System.Threading.Tasks.Task ExecuteAsync()
+        public async override Task ExecuteAsync()
         {
             var embed = ViewData["Embed"] is true;
             var dictionaryUrl = ViewData["DictionaryUrl"] as string;
@@ -215,7 +217,7 @@ namespace AspNetCoreGeneratedDocument
         /// A head script as the compiler emits each one: the resolved, versioned src with the
         /// request's nonce, and defer where the source has it.
         /// </summary>
-        private async global::System.Threading.Tasks.Task WriteScriptAsync(string uniqueId, TagHelperAttribute src, bool defer)
+        private async Task WriteScriptAsync(string uniqueId, TagHelperAttribute src, bool defer)
         {
             __tagHelperExecutionContext = __tagHelperScopeManager.Begin("script", TagMode.StartTagAndEndTag, uniqueId, async() => {
             }
@@ -233,7 +235,7 @@ namespace AspNetCoreGeneratedDocument
             await WriteTagHelperOutputAsync();
         }
 
-        private async global::System.Threading.Tasks.Task WriteLinkAsync(string uniqueId, TagHelperAttribute rel, TagHelperAttribute href, TagHelperAttribute sizes)
+        private async Task WriteLinkAsync(string uniqueId, TagHelperAttribute rel, TagHelperAttribute href, TagHelperAttribute sizes)
         {
             __tagHelperExecutionContext = __tagHelperScopeManager.Begin("link", TagMode.SelfClosing, uniqueId, async() => {
             }
@@ -267,7 +269,7 @@ namespace AspNetCoreGeneratedDocument
         }
 
         /// <summary>Runs the current element's tag helpers, writes it and closes its scope.</summary>
-        private async global::System.Threading.Tasks.Task WriteTagHelperOutputAsync()
+        private async Task WriteTagHelperOutputAsync()
         {
             await __tagHelperRunner.RunAsync(__tagHelperExecutionContext);
             if (!__tagHelperExecutionContext.Output.IsContentModified)
@@ -278,18 +280,18 @@ namespace AspNetCoreGeneratedDocument
             __tagHelperExecutionContext = __tagHelperScopeManager.End();
         }
         #pragma warning restore 1998
-        [global::Microsoft.AspNetCore.Mvc.Razor.Internal.RazorInjectAttribute]
+        [RazorInject]
         public global::SpeedtestPortal.Services.LocaleCatalog Catalog { get; private set; } = default!;
-        [global::Microsoft.AspNetCore.Mvc.Razor.Internal.RazorInjectAttribute]
-        public global::Microsoft.AspNetCore.Mvc.ViewFeatures.IModelExpressionProvider ModelExpressionProvider { get; private set; } = default!;
-        [global::Microsoft.AspNetCore.Mvc.Razor.Internal.RazorInjectAttribute]
-        public global::Microsoft.AspNetCore.Mvc.IUrlHelper Url { get; private set; } = default!;
-        [global::Microsoft.AspNetCore.Mvc.Razor.Internal.RazorInjectAttribute]
-        public global::Microsoft.AspNetCore.Mvc.IViewComponentHelper Component { get; private set; } = default!;
-        [global::Microsoft.AspNetCore.Mvc.Razor.Internal.RazorInjectAttribute]
-        public global::Microsoft.AspNetCore.Mvc.Rendering.IJsonHelper Json { get; private set; } = default!;
-        [global::Microsoft.AspNetCore.Mvc.Razor.Internal.RazorInjectAttribute]
-        public global::Microsoft.AspNetCore.Mvc.Rendering.IHtmlHelper<dynamic> Html { get; private set; } = default!;
+        [RazorInject]
+        public IModelExpressionProvider ModelExpressionProvider { get; private set; } = default!;
+        [RazorInject]
+        public IUrlHelper Url { get; private set; } = default!;
+        [RazorInject]
+        public IViewComponentHelper Component { get; private set; } = default!;
+        [RazorInject]
+        public IJsonHelper Json { get; private set; } = default!;
+        [RazorInject]
+        public IHtmlHelper<dynamic> Html { get; private set; } = default!;
     }
 }
 #pragma warning restore 1591

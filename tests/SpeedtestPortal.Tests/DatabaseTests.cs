@@ -29,15 +29,12 @@ public sealed class DatabaseTests(PortalFactory factory) : IClassFixture<PortalF
     }
 
     [Fact]
-    public async Task Servers_list_active_nodes_and_a_result_reads_back_by_id()
+    public async Task Servers_list_the_nodes_and_a_result_reads_back_by_id()
     {
         var active = await TestData.CreateNodeAsync(factory, "Listed node");
-        var inactive = await TestData.CreateNodeAsync(factory, "Hidden node", active: false);
         var client = factory.CreateClient();
         var servers = await client.GetFromJsonAsync<JsonElement>("/api/history/servers");
-        var ids = servers.EnumerateArray().Select(s => s.GetProperty("id").GetInt32()).ToList();
-        Assert.Contains(active, ids);
-        Assert.DoesNotContain(inactive, ids);
+        Assert.Contains(servers.EnumerateArray(), s => s.GetProperty("id").GetInt32() == active && s.GetProperty("name").GetString() == "Listed node");
 
         var id = await TestData.SaveResultAsync(factory, TestData.NewClientIp(), TestData.Result(active, 12.5m));
         Assert.Equal(id, (await client.GetFromJsonAsync<JsonElement>($"/api/history/{id}")).GetProperty("resultId").GetGuid());

@@ -33,7 +33,7 @@ public sealed class ResultsTests(PortalFactory factory) : IClassFixture<PortalFa
         Assert.Equal(95.125m, result.GetProperty("downloadSpeedMbps").GetDecimal());
         Assert.NotEqual("0123456789abcdef0123456789abcdef", result.GetProperty("testToken").GetString());
         var page = await factory.CreateClient().GetStringAsync($"/result/{id}");
-        Assert.Contains("90.5", page);
+        Assert.Equal(2, page.Split("<polyline").Length - 1);
     }
 
     [Fact]

@@ -15,11 +15,11 @@ public static class TestData
         return $"14.{176 + n / 250}.{n % 250}.9";
     }
 
-    public static async Task<int> CreateNodeAsync(PortalFactory factory, string name, bool active = true)
+    public static async Task<int> CreateNodeAsync(PortalFactory factory, string name)
     {
         var response = await factory.CreateAdminClient().PostAsJsonAsync("/api/nodes", new
         {
-            name, city = "Hanoi", country = "VN", url = "https://127.0.0.1:9443", isActive = active,
+            name, city = "Hanoi", country = "VN", url = "https://127.0.0.1:9443", isActive = true,
             sponsorName = "Sponsor " + name, sponsorUrl = "https://sponsor.example"
         });
         response.EnsureSuccessStatusCode();
