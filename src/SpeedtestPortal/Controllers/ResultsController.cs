@@ -30,51 +30,26 @@ public class ResultsController(DatabaseService database, GeoIpService geoIp, ICo
             return Ok(new { resultId = existing });
         }
 
-        var node = await database.GetNodeIdentityAsync(input.ServerId);
+        var node = await database.GetNodeIdentityAsync(input.ServerId ?? 0);
         if (node.Name is null)
         {
             return BadRequest(new { error = "unknownNode" });
         }
 
+        // Everything the server knows better than the browser is set here, whatever was sent.
         var location = await geoIp.LookupAsync(clientIp);
-        var result = new SpeedTestResult
-        {
-            ResultId = Guid.NewGuid(),
-            TestToken = tokenHash,
-            IdempotencyKey = input.IdempotencyKey,
-            ClientIp = clientIp,
-            ClientIpv6 = HttpContext.Connection.RemoteIpAddress?.AddressFamily == AddressFamily.InterNetworkV6 ? clientIp : null,
-            Isp = location.Isp,
-            Asn = location.Asn,
-            City = location.City,
-            Country = location.Country,
-            ConnectionType = GeoIpService.DetectConnectionType(clientIp),
-            UserAgent = Request.Headers.UserAgent.ToString() is { Length: > 0 } agent ? agent[..Math.Min(agent.Length, 500)] : null,
-            ServerId = input.ServerId,
-            ServerName = node.Name,
-            SponsorName = node.Sponsor,
-            SponsorUrl = node.SponsorUrl,
-            TestMode = input.TestMode,
-            ConnectionCount = input.ConnectionCount,
-            PingMinMs = input.PingMinMs,
-            PingMedianMs = input.PingMedianMs,
-            PingMaxMs = input.PingMaxMs,
-            JitterMs = input.JitterMs,
-            PacketLossPercent = input.PacketLossPercent,
-            DownloadSpeedMbps = input.DownloadSpeedMbps,
-            DownloadSpeedMegabytesPerSecond = input.DownloadSpeedMegabytesPerSecond,
-            UploadSpeedMbps = input.UploadSpeedMbps,
-            UploadSpeedMegabytesPerSecond = input.UploadSpeedMegabytesPerSecond,
-            LoadedLatencyMs = input.LoadedLatencyMs,
-            UploadLatencyMs = input.UploadLatencyMs,
-            TestStartedAt = input.TestStartedAt,
-            TestCompletedAt = input.TestCompletedAt,
-            DurationMs = input.DurationMs
-        };
+        input.ResultId = Guid.NewGuid();
+        input.TestToken = tokenHash;
+        input.ClientIp = clientIp;
+        input.ClientIpv6 = HttpContext.Connection.RemoteIpAddress?.AddressFamily == AddressFamily.InterNetworkV6 ? clientIp : null;
+        (input.Isp, input.Asn, input.City, input.Country) = (location.Isp, location.Asn, location.City, location.Country);
+        input.ConnectionType = GeoIpService.DetectConnectionType(clientIp);
+        input.UserAgent = Request.Headers.UserAgent.ToString() is { Length: > 0 } agent ? agent[..Math.Min(agent.Length, 500)] : null;
+        (input.ServerName, input.SponsorName, input.SponsorUrl) = node;
         try
         {
             // Samples follow in their own request once the page has the result's id.
-            return Ok(new { resultId = await database.SaveResultAsync(result, []) });
+            return Ok(new { resultId = await database.SaveResultAsync(input, []) });
         }
         catch (DuplicateIdempotencyException)
         {
@@ -102,36 +77,11 @@ public class ResultsController(DatabaseService database, GeoIpService geoIp, ICo
         Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(token)));
 }
 
-public class ResultSubmission
+/// <summary>A result as the browser sends it, with the raw token that proves it is the sender's.</summary>
+public class ResultSubmission : SpeedTestResult
 {
     [Required, StringLength(128, MinimumLength = 16)]
     public string Token { get; set; } = "";
-
-    [Required, StringLength(128, MinimumLength = 8)]
-    public string IdempotencyKey { get; set; } = "";
-
-    public int ServerId { get; set; }
-
-    [Required, RegularExpression("single|multi")]
-    public string TestMode { get; set; } = "";
-
-    [Range(1, 32)]
-    public int? ConnectionCount { get; set; }
-
-    public decimal? PingMinMs { get; set; }
-    public decimal? PingMedianMs { get; set; }
-    public decimal? PingMaxMs { get; set; }
-    public decimal? JitterMs { get; set; }
-    public decimal? PacketLossPercent { get; set; }
-    public decimal? DownloadSpeedMbps { get; set; }
-    public decimal? DownloadSpeedMegabytesPerSecond { get; set; }
-    public decimal? UploadSpeedMbps { get; set; }
-    public decimal? UploadSpeedMegabytesPerSecond { get; set; }
-    public decimal? LoadedLatencyMs { get; set; }
-    public decimal? UploadLatencyMs { get; set; }
-    public DateTime TestStartedAt { get; set; }
-    public DateTime TestCompletedAt { get; set; }
-    public int? DurationMs { get; set; }
 }
 
 public class SampleSubmission
