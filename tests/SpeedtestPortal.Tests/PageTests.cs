@@ -33,6 +33,7 @@ public sealed class PageTests(PortalFactory factory) : IClassFixture<PortalFacto
     }
 
     [Theory]
+    [InlineData("/", "id=\"speedtest\"")]
     [InlineData("/history", "history-page")]
     [InlineData("/analytics", "analytics-page")]
     [InlineData("/nodes", "nodes-page")]

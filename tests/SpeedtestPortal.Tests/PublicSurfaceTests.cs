@@ -49,6 +49,15 @@ public sealed class PublicSurfaceTests(PortalFactory factory) : IClassFixture<Po
         Assert.Equal(HttpStatusCode.Unauthorized, (await client.GetAsync("/api/nodes")).StatusCode);
     }
 
+    [Fact]
+    public async Task Registrations_past_the_limit_of_an_address_are_refused()
+    {
+        using var strict = factory.WithWebHostBuilder(b => b.UseSetting("RateLimits:NodeRegistration", "1"));
+        var client = strict.CreateClient();
+        Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsJsonAsync("/api/node-registrations/normalize", new { url = "http://x" })).StatusCode);
+        Assert.Equal(HttpStatusCode.TooManyRequests, (await client.PostAsJsonAsync("/api/node-registrations/normalize", new { url = "http://x" })).StatusCode);
+    }
+
     public static readonly TheoryData<string, object?, string, string> Refusals = new()
     {
         { "sponsorName", null, "sponsorName", "partnerRequired" },
