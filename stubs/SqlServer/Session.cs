@@ -1,3 +1,4 @@
+// Part of the SQL Server stand-in (see Program.cs): one client connection and its TDS conversation.
 using System.Buffers.Binary;
 using System.Globalization;
 using System.Net.Sockets;

@@ -1,3 +1,4 @@
+// Part of the SQL Server stand-in (see Program.cs).
 using System.Text;
 using System.Text.RegularExpressions;
 

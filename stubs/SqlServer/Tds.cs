@@ -1,3 +1,4 @@
+// Part of the SQL Server stand-in (see Program.cs): TDS packets, parameter values and result tokens.
 using System.Buffers.Binary;
 using System.Data.SqlTypes;
 using System.Text;
