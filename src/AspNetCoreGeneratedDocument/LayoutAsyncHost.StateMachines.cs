@@ -99,13 +99,7 @@ namespace AspNetCoreGeneratedDocument
                 Page.__SpeedtestPortal_TagHelpers_LocaleTagHelper = Page.CreateTagHelper<global::SpeedtestPortal.TagHelpers.LocaleTagHelper>();
                 Page.__tagHelperExecutionContext.Add(Page.__SpeedtestPortal_TagHelpers_LocaleTagHelper);
                 Page.__tagHelperExecutionContext.AddHtmlAttribute(label);
-                await Page.__tagHelperRunner.RunAsync(Page.__tagHelperExecutionContext);
-                if (!Page.__tagHelperExecutionContext.Output.IsContentModified)
-                {
-                    await Page.__tagHelperExecutionContext.SetOutputContentAsync();
-                }
-                Page.Write(Page.__tagHelperExecutionContext.Output);
-                Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.End();
+                await Page.WriteTagHelperOutputAsync();
                 Page.WriteLiteral("\n                ");
             }
 
