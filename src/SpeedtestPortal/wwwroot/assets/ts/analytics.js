@@ -13,9 +13,8 @@
     const number = new Intl.NumberFormat(locale, { maximumFractionDigits: 2 });
     let request = 0;
 
-    function t(key) {
-        return (window.SpeedWanWords || {})[key] || key;
-    }
+    // The dictionary lookup of localization.js, which the page loads first.
+    const t = window.t;
 
     // A picked day is a day on the visitor's clock; the API compares UTC times without a zone.
     function dayBound(value, end) {

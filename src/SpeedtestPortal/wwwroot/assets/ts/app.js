@@ -7,9 +7,7 @@
     var THEME_KEY = 'speedtest-theme';
     var INSTALL_KEY = 'speedtest-install-dismissed';
 
-    function t(key, options) {
-        return window.t ? window.t(key, options) : key;
-    }
+    var t = window.t;
 
     // Storage can be unavailable (private modes); then nothing is remembered.
     function load(key) {

@@ -14,9 +14,7 @@
     var status = document.getElementById('embed-status');
     var nodesLoaded = false;
 
-    function t(key) {
-        return window.t ? window.t(key) : key;
-    }
+    var t = window.t;
 
     function attribute(value) {
         return String(value).replace(/&/g, '&amp;').replace(/"/g, '&quot;').replace(/</g, '&lt;');

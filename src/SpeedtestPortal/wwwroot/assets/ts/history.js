@@ -21,13 +21,8 @@
     const state = { filters: {}, sortBy: 'CreatedAt', sortDir: 'desc', page: 1, pageSize: 25, totalCount: 0 };
     let request = 0;
 
-    function t(key) {
-        return (window.SpeedWanWords || {})[key] || key;
-    }
-
-    function format(value, text) {
-        return text.replace(/\{(\w+)\}/g, function (_, name) { return value[name]; });
-    }
+    // The dictionary lookup of localization.js, which the page loads first.
+    const t = window.t;
 
     // The API's times are UTC, written with or without a zone designator.
     function utc(value) {
@@ -106,8 +101,8 @@
         }
         const pages = Math.max(1, Math.ceil(data.totalCount / data.pageSize));
         empty.hidden = data.items.length > 0;
-        count.textContent = format({ count: number.format(data.totalCount) }, t('history.count'));
-        pageLabel.textContent = format({ page: number.format(data.page), pages: number.format(pages) }, t('history.pageOf'));
+        count.textContent = t('history.count', { count: number.format(data.totalCount) });
+        pageLabel.textContent = t('history.pageOf', { page: number.format(data.page), pages: number.format(pages) });
         prev.disabled = data.page <= 1;
         next.disabled = data.page >= pages;
     }

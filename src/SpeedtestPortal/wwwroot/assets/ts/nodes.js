@@ -26,13 +26,8 @@
     let nodes = [];
     let smallestPending = null;
 
-    function t(key) {
-        return (window.SpeedWanWords || {})[key] || key;
-    }
-
-    function format(values, text) {
-        return text.replace(/\{(\w+)\}/g, function (_, name) { return values[name]; });
-    }
+    // The dictionary lookup of localization.js, which the page loads first.
+    const t = window.t;
 
     // Times without a zone designator are UTC.
     function when(value) {
@@ -212,7 +207,7 @@
         field('sponsorUrl').value = values.sponsorUrl || '';
         field('sortOrder').value = values.sortOrder;
         field('isActive').checked = values.isActive;
-        byId('nodes-form-title').textContent = node ? format({ name: node.name }, t('nodes.editTitle')) : t('nodes.addTitle');
+        byId('nodes-form-title').textContent = node ? t('nodes.editTitle', { name: node.name }) : t('nodes.addTitle');
         form.hidden = false;
         form.scrollIntoView({ block: 'start' });
         field('name').focus();
@@ -220,8 +215,8 @@
 
     async function showStatistics(node) {
         const data = await api('/statistics' + (node ? '?hostId=' + node.id : ''));
-        byId('nodes-stats-title').textContent = node ? format({ name: node.name }, t('nodes.statsFor')) : t('nodes.statsAllTitle');
-        byId('nodes-stats-total').textContent = format({ count: number.format(data.total) }, t('nodes.statsTotal'));
+        byId('nodes-stats-title').textContent = node ? t('nodes.statsFor', { name: node.name }) : t('nodes.statsAllTitle');
+        byId('nodes-stats-total').textContent = t('nodes.statsTotal', { count: number.format(data.total) });
         const rows = byId('nodes-stats-rows');
         rows.replaceChildren();
         for (const item of data.places) {
@@ -323,7 +318,7 @@
                     done(node.isActive ? 'nodes.deactivated' : 'nodes.activated');
                     return;
                 case 'remove':
-                    if (!window.confirm(format({ name: node.name }, t('nodes.confirmRemove')))) return;
+                    if (!window.confirm(t('nodes.confirmRemove', { name: node.name }))) return;
                     await api('/' + node.id, 'DELETE');
                     await refreshNodes();
                     done('nodes.removed');

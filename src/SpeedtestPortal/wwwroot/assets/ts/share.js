@@ -3,9 +3,8 @@
 (function () {
     'use strict';
 
-    function t(key) {
-        return (window.SpeedWanWords || {})[key] || key;
-    }
+    // The dictionary lookup of localization.js, which the page loads first.
+    const t = window.t;
 
     function copy(text) {
         if (navigator.clipboard && window.isSecureContext) {

@@ -34,10 +34,8 @@
     var link = document.getElementById('st-link');
     var share = document.getElementById('st-share');
 
-    function word(key) {
-        var words = window.SpeedWanWords;
-        return (words && words[key]) || key;
-    }
+    // The dictionary lookup of localization.js, which the page loads first.
+    var word = window.t;
 
     function setStatus(key) {
         statusText.textContent = word(key);
