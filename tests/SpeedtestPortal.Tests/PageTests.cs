@@ -1,5 +1,10 @@
 using System.Net;
 using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc.Rendering;
+using Microsoft.AspNetCore.Razor.TagHelpers;
+using SpeedtestPortal.Middleware;
+using SpeedtestPortal.TagHelpers;
 
 namespace SpeedtestPortal.Tests;
 
@@ -18,6 +23,17 @@ public sealed class PageTests(PortalFactory factory) : IClassFixture<PortalFacto
         var scripts = Regex.Matches(page, "<script[^>]*>").Select(m => m.Value).ToList();
         Assert.True(scripts.Count >= 12);
         Assert.All(scripts, script => Assert.Contains($"nonce=\"{nonce}\"", script));
+    }
+
+    [Fact]
+    public void An_inline_script_marked_for_the_nonce_gets_it()
+    {
+        var http = new DefaultHttpContext();
+        http.Items[SecurityHeadersMiddleware.NonceKey] = "abc";
+        var helper = new RequestNonceTagHelper { AddNonce = true, ViewContext = new ViewContext { HttpContext = http } };
+        var output = new TagHelperOutput("script", [], (_, _) => Task.FromResult<TagHelperContent>(new DefaultTagHelperContent()));
+        helper.Process(new TagHelperContext([], new Dictionary<object, object>(), "id"), output);
+        Assert.Equal("abc", output.Attributes["nonce"]?.Value);
     }
 
     [Fact]

@@ -27,7 +27,7 @@ public sealed class RequestNonceTagHelper : TagHelper
         var isJson = hasTypeScriptAttr
             && string.Equals(typeAttr!.Value?.ToString(), "application/ld+json");
 
-        if (!output.Attributes.ContainsName("src") && !isJson)
+        if (!output.Attributes.ContainsName("src") && isJson)
         {
             return;
         }
