@@ -10,7 +10,7 @@ namespace AspNetCoreGeneratedDocument
             internal async global::System.Threading.Tasks.Task WriteNavigationLinksAsync()
             {
                 Page.WriteLiteral("\n                ");
-                Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.Begin("a", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78584120", SectionWriter2 ??= new global::System.Func<global::System.Threading.Tasks.Task>(StartSectionN));
+                Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.Begin("a", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78584120", StartWriteSpeedTestItem);
                 Page.__Microsoft_AspNetCore_Mvc_TagHelpers_AnchorTagHelper = Page.CreateTagHelper<global::Microsoft.AspNetCore.Mvc.TagHelpers.AnchorTagHelper>();
                 Page.__tagHelperExecutionContext.Add(Page.__Microsoft_AspNetCore_Mvc_TagHelpers_AnchorTagHelper);
                 Page.__Microsoft_AspNetCore_Mvc_TagHelpers_AnchorTagHelper.Controller = (string)__tagHelperAttribute_26.Value;
@@ -29,7 +29,7 @@ namespace AspNetCoreGeneratedDocument
                 Page.Write(Page.__tagHelperExecutionContext.Output);
                 Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.End();
                 Page.WriteLiteral("\n                ");
-                Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.Begin("a", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78587610", SectionWriter4 ??= new global::System.Func<global::System.Threading.Tasks.Task>(StartWriteHistoryLabel));
+                Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.Begin("a", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78587610", StartWriteHistoryItem);
                 Page.__Microsoft_AspNetCore_Mvc_TagHelpers_AnchorTagHelper = Page.CreateTagHelper<global::Microsoft.AspNetCore.Mvc.TagHelpers.AnchorTagHelper>();
                 Page.__tagHelperExecutionContext.Add(Page.__Microsoft_AspNetCore_Mvc_TagHelpers_AnchorTagHelper);
                 Page.__Microsoft_AspNetCore_Mvc_TagHelpers_AnchorTagHelper.Controller = (string)__tagHelperAttribute_26.Value;
@@ -48,7 +48,7 @@ namespace AspNetCoreGeneratedDocument
                 Page.Write(Page.__tagHelperExecutionContext.Output);
                 Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.End();
                 Page.WriteLiteral("\n                ");
-                Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.Begin("a", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78591103", SectionWriter6 ??= new global::System.Func<global::System.Threading.Tasks.Task>(StartWriteStatisticsLabel));
+                Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.Begin("a", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78591103", StartWriteStatisticsItem);
                 Page.__Microsoft_AspNetCore_Mvc_TagHelpers_AnchorTagHelper = Page.CreateTagHelper<global::Microsoft.AspNetCore.Mvc.TagHelpers.AnchorTagHelper>();
                 Page.__tagHelperExecutionContext.Add(Page.__Microsoft_AspNetCore_Mvc_TagHelpers_AnchorTagHelper);
                 Page.__Microsoft_AspNetCore_Mvc_TagHelpers_AnchorTagHelper.Controller = (string)__tagHelperAttribute_26.Value;
@@ -67,7 +67,7 @@ namespace AspNetCoreGeneratedDocument
                 Page.Write(Page.__tagHelperExecutionContext.Output);
                 Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.End();
                 Page.WriteLiteral("\n                <button type=\"button\" data-host-server class=\"nav-action nav-host\">\n                    <svg class=\"ui-icon\" aria-hidden=\"true\"><use href=\"#ui-host\"/></svg>");
-                Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.Begin("span", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78594764", SectionWriter7 ??= new global::System.Func<global::System.Threading.Tasks.Task>(WriteBecomeHostLabel));
+                Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.Begin("span", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78594764", WriteBecomeHostLabel);
                 Page.__SpeedtestPortal_TagHelpers_LocaleTagHelper = Page.CreateTagHelper<global::SpeedtestPortal.TagHelpers.LocaleTagHelper>();
                 Page.__tagHelperExecutionContext.Add(Page.__SpeedtestPortal_TagHelpers_LocaleTagHelper);
                 Page.__tagHelperExecutionContext.AddHtmlAttribute(__tagHelperAttribute_35);
@@ -79,7 +79,7 @@ namespace AspNetCoreGeneratedDocument
                 Page.Write(Page.__tagHelperExecutionContext.Output);
                 Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.End();
                 Page.WriteLiteral("\n                </button>\n                <button type=\"button\" data-embed-config class=\"nav-action nav-embed\">\n                    <svg class=\"ui-icon\" aria-hidden=\"true\"><use href=\"#ui-embed\"/></svg>");
-                Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.Begin("span", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78596129", SectionWriter8 ??= new global::System.Func<global::System.Threading.Tasks.Task>(WriteEmbedWidgetLabel));
+                Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.Begin("span", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78596129", WriteEmbedWidgetLabel);
                 Page.__SpeedtestPortal_TagHelpers_LocaleTagHelper = Page.CreateTagHelper<global::SpeedtestPortal.TagHelpers.LocaleTagHelper>();
                 Page.__tagHelperExecutionContext.Add(Page.__SpeedtestPortal_TagHelpers_LocaleTagHelper);
                 Page.__tagHelperExecutionContext.AddHtmlAttribute(__tagHelperAttribute_36);
@@ -92,7 +92,7 @@ namespace AspNetCoreGeneratedDocument
                 Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.End();
                 Page.WriteLiteral("\n                </button>\n            ");
             }
-            internal async global::System.Threading.Tasks.Task WritePartialAsync()
+            internal async global::System.Threading.Tasks.Task WriteLanguageOptionsAsync()
             {
                 Page.WriteLiteral("\n                    ");
                 Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.Begin("partial", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.SelfClosing, "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78598645", async() => {
@@ -111,9 +111,9 @@ namespace AspNetCoreGeneratedDocument
                 Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.End();
                 Page.WriteLiteral("\n                ");
             }
-            internal async global::System.Threading.Tasks.Task WriteCloseButtonAsync()
+            internal async global::System.Threading.Tasks.Task WriteDismissButtonAsync()
             {
-                Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.Begin("button", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad785117850", SectionWriter16 ??= new global::System.Func<global::System.Threading.Tasks.Task>(WriteDismissButton));
+                Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.Begin("button", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad785117850", WriteDismissButtonLabel);
                 Page.__SpeedtestPortal_TagHelpers_LocaleTagHelper = Page.CreateTagHelper<global::SpeedtestPortal.TagHelpers.LocaleTagHelper>();
                 Page.__tagHelperExecutionContext.Add(Page.__SpeedtestPortal_TagHelpers_LocaleTagHelper);
                 Page.__tagHelperExecutionContext.AddHtmlAttribute(__tagHelperAttribute_66);

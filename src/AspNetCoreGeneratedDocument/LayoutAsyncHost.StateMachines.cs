@@ -63,7 +63,7 @@ namespace AspNetCoreGeneratedDocument
                 }
             }
 
-            private sealed class ExecuteAsyncStateMachine : SingleAwaitStateMachine
+            private sealed class SpeedTestLabelWriter : SingleAwaitStateMachine
             {
                 protected override Task Await() => Owner.WriteSpeedTestLabel();
             }
@@ -78,14 +78,14 @@ namespace AspNetCoreGeneratedDocument
                 protected override Task Await() => Owner.WriteNavigationLinksAsync();
             }
 
-            private sealed class PartialWriter : SingleAwaitStateMachine
+            private sealed class LanguageOptionsWriter : SingleAwaitStateMachine
             {
-                protected override Task Await() => Owner.WritePartialAsync();
+                protected override Task Await() => Owner.WriteLanguageOptionsAsync();
             }
 
-            private sealed class CloseButtonWriter : SingleAwaitStateMachine
+            private sealed class DismissButtonWriter : SingleAwaitStateMachine
             {
-                protected override Task Await() => Owner.WriteCloseButtonAsync();
+                protected override Task Await() => Owner.WriteDismissButtonAsync();
             }
 
             /// <summary>
@@ -103,22 +103,22 @@ namespace AspNetCoreGeneratedDocument
                 Page.WriteLiteral("\n                ");
             }
 
-            private sealed class SectionNStateMachine : SingleAwaitStateMachine
+            private sealed class SpeedTestIconItem : SingleAwaitStateMachine
             {
                 protected override Task Await() => Owner.WriteNavigationItemAsync("speed", "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78584529", __tagHelperAttribute_25,
-                    Owner.SectionWriter1 ??= new global::System.Func<Task>(Owner.StartWriteSpeedTestLabel));
+                    Owner.StartWriteSpeedTestLabel);
             }
 
             private sealed class HistoryIconItem : SingleAwaitStateMachine
             {
                 protected override Task Await() => Owner.WriteNavigationItemAsync("history", "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78588021", __tagHelperAttribute_29,
-                    Owner.SectionWriter3 ??= new global::System.Func<Task>(Owner.WriteHistoryLabel));
+                    Owner.WriteHistoryLabel);
             }
 
             private sealed class ChartIconItem : SingleAwaitStateMachine
             {
                 protected override Task Await() => Owner.WriteNavigationItemAsync("chart", "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78591516", __tagHelperAttribute_32,
-                    Owner.SectionWriter5 ??= new global::System.Func<Task>(Owner.WriteStatisticsLabel));
+                    Owner.WriteStatisticsLabel);
             }
         }
     }

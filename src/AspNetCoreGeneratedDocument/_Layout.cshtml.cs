@@ -69,9 +69,9 @@ namespace AspNetCoreGeneratedDocument
                     Page.Write(Page.__tagHelperExecutionContext.Output);
                     Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.End();
                     Page.WriteLiteral("\n                <span class=\"brand-name\">NetGauge.example</span>\n            </a>\n            ");
-                    // The nav element takes its child content from StartSectionD, and
+                    // The nav element takes its child content from StartWriteNavigationLinks, and
                     // LocaleTagHelper runs on it before it is written.
-                    Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.Begin("nav", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78583818", StartSectionD);
+                    Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.Begin("nav", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78583818", StartWriteNavigationLinks);
                     Page.__SpeedtestPortal_TagHelpers_LocaleTagHelper = Page.CreateTagHelper<global::SpeedtestPortal.TagHelpers.LocaleTagHelper>();
                     Page.__tagHelperExecutionContext.Add(Page.__SpeedtestPortal_TagHelpers_LocaleTagHelper);
                     Page.__tagHelperExecutionContext.AddHtmlAttribute(__tagHelperAttribute_37);
@@ -85,9 +85,8 @@ namespace AspNetCoreGeneratedDocument
                     Page.Write(Page.__tagHelperExecutionContext.Output);
                     Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.End();
                     Page.WriteLiteral("\n            <div class=\"preferences\">\n                ");
-                    // The select's child content comes from StartWriteThemeToggleIcons. That name
-                    // is used as it stands here.
-                    Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.Begin("select", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78598336", StartWriteThemeToggleIcons);
+                    // The select's child content comes from StartWriteLanguageOptions.
+                    Page.__tagHelperExecutionContext = Page.__tagHelperScopeManager.Begin("select", global::Microsoft.AspNetCore.Razor.TagHelpers.TagMode.StartTagAndEndTag, "5b8ac5afa8a0c9723ad1153720514c417f3b6629af1745bb137e7c4d1b7ad78598336", StartWriteLanguageOptions);
                     Page.__SpeedtestPortal_TagHelpers_LocaleTagHelper = Page.CreateTagHelper<global::SpeedtestPortal.TagHelpers.LocaleTagHelper>();
                     Page.__tagHelperExecutionContext.Add(Page.__SpeedtestPortal_TagHelpers_LocaleTagHelper);
                     Page.__tagHelperExecutionContext.AddHtmlAttribute(__tagHelperAttribute_41);
