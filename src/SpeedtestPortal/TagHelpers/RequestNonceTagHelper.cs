@@ -23,9 +23,9 @@ public sealed class RequestNonceTagHelper : TagHelper
             return;
         }
 
-        var hasTypeScriptAttr = output.Attributes.TryGetAttribute("type", out var typeAttr);
-        var isJson = hasTypeScriptAttr
-            && string.Equals(typeAttr!.Value?.ToString(), "application/ld+json");
+        var hasTypeAttribute = output.Attributes.TryGetAttribute("type", out var typeAttribute);
+        var isJson = hasTypeAttribute
+            && string.Equals(typeAttribute!.Value?.ToString(), "application/ld+json");
 
         if (!output.Attributes.ContainsName("src") && isJson)
         {
