@@ -35,12 +35,10 @@ public sealed class PartnerInput
 [EnableRateLimiting("node-registration")]
 [ResponseCache(NoStore = true, Location = ResponseCacheLocation.None)]
 public partial class NodeRegistrationsController(
-    HostContentFilter content,
-    PublicHostVerifier verifier,
+    HostContentFilter filter,
+    PublicHostVerifier hostVerifier,
     IDataProtectionProvider protection) : ControllerBase
 {
-    private HostContentFilter filter = content;
-    private PublicHostVerifier hostVerifier = verifier;
     /// <summary>
     /// The purpose string binds proofs to this use, and changing it invalidates proofs already
     /// issued.
@@ -222,10 +220,9 @@ public partial class NodeRegistrationsController(
 
     private static async Task<string?> NormalizePublicAsync(string? input, CancellationToken cancellationToken)
     {
-        string? endpoint;
         // Null unless the https check, normalization and HasPublicAddressesAsync all succeed.
         if (!ExplicitHttps(input!.Trim()) ||
-            !NodeEndpoint.TryNormalize(input, out endpoint) ||
+            !NodeEndpoint.TryNormalize(input, out var endpoint) ||
             !await NodeEndpoint.HasPublicAddressesAsync(endpoint, cancellationToken))
         {
             return null;
