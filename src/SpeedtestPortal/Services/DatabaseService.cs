@@ -137,9 +137,9 @@ public class DatabaseService
         var timestamp = cmd.Parameters.Add("@T", SqlDbType.Int);
         var speed = cmd.Parameters.Add("@S", SqlDbType.Decimal);
         speed.Precision = 12; speed.Scale = 3;
-        foreach (var m in samples)
+        foreach (var sample in samples)
         {
-            phase.Value = m.Phase; timestamp.Value = m.TimestampMs; speed.Value = m.SpeedMbps;
+            phase.Value = sample.Phase; timestamp.Value = sample.TimestampMs; speed.Value = sample.SpeedMbps;
             await cmd.ExecuteNonQueryAsync();
         }
     }
@@ -174,16 +174,16 @@ public class DatabaseService
     {
         // "1=1" keeps the WHERE clause valid when no filter is set, so each real condition can be
         // joined with AND.
-        var wc = new List<string> { "1=1" };
-        var parms = new List<(string, object?)>();
-        if (filter.FromDate is { } from) { wc.Add("CreatedAt >= @From"); parms.Add(("@From", from)); }
+        var conditions = new List<string> { "1=1" };
+        var parameters = new List<(string, object?)>();
+        if (filter.FromDate is { } from) { conditions.Add("CreatedAt >= @From"); parameters.Add(("@From", from)); }
         // A date with no time covers its whole day.
-        if (filter.ToDate is { } to) { wc.Add("CreatedAt <= @To"); parms.Add(("@To", EndOfDayIfDateOnly(to))); }
-        if (!string.IsNullOrEmpty(filter.Isp)) { wc.Add("Isp = @Isp"); parms.Add(("@Isp", filter.Isp)); }
-        if (!string.IsNullOrEmpty(filter.ClientIp)) { wc.Add("ClientIp = @Ip"); parms.Add(("@Ip", filter.ClientIp)); }
-        if (filter.ServerId is { } serverId) { wc.Add("ServerId = @Sid"); parms.Add(("@Sid", serverId)); }
+        if (filter.ToDate is { } to) { conditions.Add("CreatedAt <= @To"); parameters.Add(("@To", EndOfDayIfDateOnly(to))); }
+        if (!string.IsNullOrEmpty(filter.Isp)) { conditions.Add("Isp = @Isp"); parameters.Add(("@Isp", filter.Isp)); }
+        if (!string.IsNullOrEmpty(filter.ClientIp)) { conditions.Add("ClientIp = @Ip"); parameters.Add(("@Ip", filter.ClientIp)); }
+        if (filter.ServerId is { } serverId) { conditions.Add("ServerId = @Sid"); parameters.Add(("@Sid", serverId)); }
 
-        var whereClause = string.Join(" AND ", wc);
+        var whereClause = string.Join(" AND ", conditions);
         var sortColumns = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
             "ResultId", "CreatedAt", "ClientIp", "Isp", "ServerName", "TestMode",
@@ -200,7 +200,7 @@ public class DatabaseService
         await using var countCmd = new SqlCommand("SELECT COUNT(*) FROM dbo.SpeedTestResults WHERE " + whereClause, conn);
         // Each command needs its own parameter objects, so the same name/value pairs are added to
         // both the count and the data command.
-        foreach (var (n, v) in parms) AddFilterParameter(countCmd, n, v);
+        foreach (var (name, value) in parameters) AddFilterParameter(countCmd, name, value);
         var total = (int)await countCmd.ExecuteScalarAsync();
 
         // Sort column and direction are pasted into the SQL text, so they come only from the
@@ -214,7 +214,7 @@ public class DatabaseService
 SELECT * FROM Ranked WHERE RowNum > @Off AND RowNum <= @Off + @Ps ORDER BY RowNum";
 
         await using var dataCmd = new SqlCommand(sql, conn);
-        foreach (var (n, v) in parms) AddFilterParameter(dataCmd, n, v);
+        foreach (var (name, value) in parameters) AddFilterParameter(dataCmd, name, value);
         // The offset is computed as long so a large Page times PageSize does not overflow int.
         dataCmd.Parameters.AddWithValue("@Off", (filter.Page - 1L) * filter.PageSize);
         dataCmd.Parameters.AddWithValue("@Ps", filter.PageSize);
@@ -412,13 +412,13 @@ SELECT * FROM Ranked WHERE RowNum > @Off AND RowNum <= @Off + @Ps ORDER BY RowNu
     private static void AddNodeDetails(SqlCommand cmd, decimal? latitude, decimal? longitude, string? sponsor,
         string? url)
     {
-        foreach (var coordinate in new[] { ("@Latitude", latitude), ("@Longitude", longitude) })
+        foreach (var coordinate in new[] { (Name: "@Latitude", Value: latitude), (Name: "@Longitude", Value: longitude) })
         {
-            var parameter = cmd.Parameters.Add(coordinate.Item1, SqlDbType.Decimal);
+            var parameter = cmd.Parameters.Add(coordinate.Name, SqlDbType.Decimal);
             // decimal(10,6) holds four integer digits and six decimals, enough for latitude ±90
             // and longitude ±180. A null coordinate is sent as NULL.
             parameter.Precision = 10; parameter.Scale = 6;
-            parameter.Value = coordinate.Item2 is decimal value ? value : DBNull.Value;
+            parameter.Value = coordinate.Value is decimal value ? value : DBNull.Value;
         }
         cmd.Parameters.Add("@SponsorName", SqlDbType.NVarChar, 200).Value = (object?)sponsor ?? DBNull.Value;
         cmd.Parameters.Add("@SponsorUrl", SqlDbType.NVarChar, 500).Value = (object?)url ?? DBNull.Value;
@@ -489,13 +489,13 @@ SELECT * FROM Ranked WHERE RowNum > @Off AND RowNum <= @Off + @Ps ORDER BY RowNu
             {
                 Isp = reader.IsDBNull(0) ? "Unknown" : reader.GetString(0),
                 TestCount = reader.GetInt32(1),
-                AvgDownloadMbps = reader.IsDBNull(2) ? null : (decimal?)reader.GetDecimal(2),
-                MaxDownloadMbps = reader.IsDBNull(3) ? null : (decimal?)reader.GetDecimal(3),
-                AvgUploadMbps = reader.IsDBNull(4) ? null : (decimal?)reader.GetDecimal(4),
-                MaxUploadMbps = reader.IsDBNull(5) ? null : (decimal?)reader.GetDecimal(5),
-                AvgPingMs = reader.IsDBNull(6) ? null : (decimal?)reader.GetDecimal(6),
-                AvgJitterMs = reader.IsDBNull(7) ? null : (decimal?)reader.GetDecimal(7),
-                AvgPacketLoss = reader.IsDBNull(8) ? null : (decimal?)reader.GetDecimal(8)
+                AvgDownloadMbps = reader.IsDBNull(2) ? null : reader.GetDecimal(2),
+                MaxDownloadMbps = reader.IsDBNull(3) ? null : reader.GetDecimal(3),
+                AvgUploadMbps = reader.IsDBNull(4) ? null : reader.GetDecimal(4),
+                MaxUploadMbps = reader.IsDBNull(5) ? null : reader.GetDecimal(5),
+                AvgPingMs = reader.IsDBNull(6) ? null : reader.GetDecimal(6),
+                AvgJitterMs = reader.IsDBNull(7) ? null : reader.GetDecimal(7),
+                AvgPacketLoss = reader.IsDBNull(8) ? null : reader.GetDecimal(8)
             });
         return results;
     }
