@@ -87,9 +87,8 @@ public sealed class LocaleCatalog
             {
                 return Words(Find("en")!);
             }
-            var value = JsonSerializer.Deserialize<Dictionary<string, string>>(
+            return JsonSerializer.Deserialize<Dictionary<string, string>>(
                 File.ReadAllText(path), Json)!;
-            return value;
         });
 
     /// <summary>Vietnamese is intentionally complete; English is the last fallback.</summary>
