@@ -49,7 +49,7 @@ public sealed class GeoIpService : IDisposable
     public async Task<GeoIpLocation> LookupAsync(string? ip)
     {
         // Unparseable and non-public addresses get an all-null result that is never cached.
-        if (!IPAddress.TryParse(ip, out var address) || !NodeEndpoint.IsPublic(address)) return new(null, null, null, null, null, null, null);
+        if (!IPAddress.TryParse(ip, out var address) || !NodeEndpoint.IsPublic(address)) return new();
         // The normalised text form makes different spellings of the same IPv6 address share one
         // entry.
         var cacheKey = address.ToString();
@@ -132,15 +132,15 @@ public sealed class GeoIpService : IDisposable
         try
         {
             using var response = await client.SendAsync(request);
-            if (!response.IsSuccessStatusCode) return new(null, null, null, null, null, null, null);
+            if (!response.IsSuccessStatusCode) return new();
             var result = await response.Content.ReadFromJsonAsync<ProviderResponse>();
-            if (result?.Success != true || result.Data is not { } data) return new(null, null, null, null, null, null, null);
+            if (result?.Success != true || result.Data is not { } data) return new();
             var isp = Bound(data.Connection?.Isp, 200);
             // An ASN of zero or below is treated as absent.
             var asn = data.Connection?.Asn is > 0 and var number ? $"AS{number}" : null;
             return new(isp, asn, Bound(data.Location?.City ?? data.Location?.Region, 100), Bound(data.Location?.CountryCode ?? data.Location?.Country, 100), data.Location?.Latitude, data.Location?.Longitude, Bound(data.Connection?.Organization, 200));
         }
-        catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or System.Text.Json.JsonException or NotSupportedException) { return new(null, null, null, null, null, null, null); }
+        catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or System.Text.Json.JsonException or NotSupportedException) { return new(); }
     }
 
     private async Task<GeoIpLocation> LookupFreeAsync(IPAddress address, string provider)
@@ -152,16 +152,16 @@ public sealed class GeoIpService : IDisposable
             if (provider == "ipwho-free")
             {
                 var result = await client.GetFromJsonAsync<FreeIpWho>(lookup);
-                if (result?.Success != true) return new(null, null, null, null, null, null, null);
+                if (result?.Success != true) return new();
                 return new(Bound(result.Connection?.Isp, 200), Asn(result.Connection?.Asn), Bound(result.City, 100), Bound(result.CountryCode, 100), result.Latitude, result.Longitude, Bound(result.Connection?.Org, 200));
             }
             // Unlike the other free provider, this one takes the address under an "api/" path.
             var record = await client.GetFromJsonAsync<Ipin>($"api/{lookup}");
-            if (record is null) return new(null, null, null, null, null, null, null);
+            if (record is null) return new();
             // IPIN supplies network ownership through its "asn" field.
             return new(null, Asn(record.AsnNumber), Bound(record.City, 100), Bound(record.CountryCode, 100), record.Latitude, record.Longitude, Bound(record.Organization, 200));
         }
-        catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or System.Text.Json.JsonException or NotSupportedException) { return new(null, null, null, null, null, null, null); }
+        catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or System.Text.Json.JsonException or NotSupportedException) { return new(); }
     }
 
     private static string? Asn(long? number) => number is > 0 ? $"AS{number}" : null;
