@@ -13,7 +13,7 @@ public sealed record GeoIpLocation(
     /// <summary>True once every value a result stores is known, so no further source is asked.</summary>
     public bool Complete => (Isp ?? NetworkOwner) is not null && Asn is not null && City is not null && Country is not null;
 
-    /// <summary>Copies missing values from the next GeoLite edition.</summary>
+    /// <summary>Copies missing values from the next source asked.</summary>
     public GeoIpLocation Fill(GeoIpLocation next) =>
         new(Isp ?? next.Isp,
             Asn ?? next.Asn,
